@@ -113,7 +113,7 @@ namespace Zalvalin.Dbms
             // A length difference alone means the definitions differ. The compare below is then
             // exact and case-sensitive.
             if (end1 != end2) return false; // unterschiedliche Berechnung der Länge
-            int compare = String.Compare(b1, start1, b2, start2, Math.Max(end1, end2)); // exakter Längenvergleich
+            int compare = String.Compare(b1, start1, b2, start2, Math.Max(end1, end2) + 1); // exakter Längenvergleich, bis einschließlich des letzten Zeichens
 
             return (compare == 0);
         }
@@ -134,6 +134,7 @@ namespace Zalvalin.Dbms
                 char ch2 = s[loop + 1];
 
                 if (bracketOpen && !(ch == '*' && ch2 == '/')) { } // skip inside of multi-row comment
+                else if (bracketOpen) { bracketOpen = false; loop++; } // end of multi-row comment
                 else if(rowOpen && ch != '\n') { } // skip inside row comment
                 else
                 {

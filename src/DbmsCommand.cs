@@ -8,6 +8,7 @@ namespace Zalvalin.Dbms {
      * \ingroup DbmsLibrary
      * \brief Liste von Dbms-Befehlen in der Aktualisierungssoftware
      */
+    [DbmsCommand]
     public class DatabaseUpgrade : DbmsCommand {
         public DatabaseUpgrade() {
             this.Name = "Datenbank aktualisieren";
@@ -28,6 +29,7 @@ namespace Zalvalin.Dbms {
      * \ingroup DbmsLibrary
      * \brief Liste von Dbms-Befehlen in der Aktualisierungssoftware
      */
+    [DbmsCommand]
     public class DatabaseUpgradeScript : DbmsCommand {
         public DatabaseUpgradeScript() {
             Name = "Datenbankänderungen als SQL-Skript";

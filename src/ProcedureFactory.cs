@@ -108,7 +108,7 @@ namespace Zalvalin.Dbms
                 o = null;
             }
 
-            ActionMode mode = ( o == null ) ? ActionMode.Create : ActionMode.Update;
+            ActionMode mode = ( o == null ) ? ActionMode.Create : ActionMode.Modify;
             RdbmsActionEventArgs cEvent = Wrapper.FireAction(mode, item, item.ROUTINE_DEFINITION);
             rc += cEvent.Changes;
 

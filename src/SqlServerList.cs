@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Sql;
+using Microsoft.Data.Sql;
 
 namespace Zalvalin.Dbms
 {

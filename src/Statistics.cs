@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zalvalin.Basics;
-using Zalvalin.Extensions;
 
 namespace Zalvalin.Dbms
 {

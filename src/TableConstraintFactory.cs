@@ -171,7 +171,7 @@ namespace Zalvalin.Dbms
         {
             // Only SQL Server renames. On other vendors, including Oracle, nothing is run and the
             // model keeps the old name.
-            if (Wrapper.Connection.Vendor == DatabaseVendor.MsSql)
+            if (Wrapper.Connection.Vendor == DatabaseVendor.MSSQL)
             {
                 string sql = string.Format("EXEC SP_RENAME '{0}', '{1}'",
                     (item.Name ?? "").Replace("'", "''"), (newName ?? "").Replace("'", "''"));

@@ -1,0 +1,13 @@
+namespace Zalvalin.Basics
+{
+    /// <summary>
+    /// The database systems whose SQL dialect the library knows.
+    /// </summary>
+    public enum DatabaseVendor
+    {
+        MSSQL,
+        Oracle,
+        SqlCe,
+        MSACCESS
+    }
+}
