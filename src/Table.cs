@@ -129,8 +129,8 @@ namespace Zalvalin.Dbms
                 if (Eq(col.DEFAULT_CONSTRAINT_NAME, consName))
                 {
                     TableConstraint def = new TableConstraint();
-                    def.TableName = col.DEFAULT_CONSTRAINT_NAME;
-                    def.Name = this.Name;
+                    def.TableName = this.Name;
+                    def.Name = col.DEFAULT_CONSTRAINT_NAME;
                     return def;
                 }
             }

@@ -58,6 +58,7 @@ namespace Dbms.Tests
             Assert.Equal("CustomerId", orders.Indexes.Single().Columns.Single().Name);
             Assert.Equal("TR_Orders_Insert", orders.Triggers.Single().Name);
             Assert.Equal("([Rating]>=(0))", model.GetTable("Customer").Constraints.Single().CheckConstraints.CHECK_CLAUSE);
+            Assert.Equal("DF_Customer_Created", model.GetConstraint("Customer", "DF_Customer_Created").Name);
             Assert.StartsWith("CREATE VIEW", model.GetView("V_CustomerOrders", null).VIEW_DEFINITION);
             Assert.Equal("FUNCTION", model.GetProcedure("CustomerTotal").ROUTINE_TYPE);
             Assert.Equal(new[] { "GetCustomer" }, model.Dependencies.GetDependencies("CustomerTotal").Select(d => d.Name));
