@@ -188,6 +188,7 @@ SELECT o.name AS REFERENCING_ENTITY_NAME, p.name AS REFERENCING_PARENT_NAME, o.t
                 }
             }
             ReadItems(model, contents, f.ForeignKey, t => t.ForeignKeys);
+            // read before the indexes, so the columns of unique constraints come from IndexColumns only
             foreach (SqlRow r in contents["ConstraintColumns"])
             {
                 Table table = FindTable(model, r);
