@@ -56,8 +56,8 @@ namespace Zalvalin.Dbms {
         }
 
         public virtual bool IsIgnored(BasicSchemaContent item, string names, string namespaces) {
-            // With no name patterns nothing is ignored, even when namespace patterns are given.
-            if (string.IsNullOrEmpty(names)) return false;
+            // With neither name nor namespace patterns nothing is ignored.
+            if (string.IsNullOrEmpty(names) && string.IsNullOrEmpty(namespaces)) return false;
 
             bool ignore = IsMatching(item.Name, names);
             if (!ignore) {
@@ -84,7 +84,7 @@ namespace Zalvalin.Dbms {
         }
         /// <summary>
         /// An empty filter matches everything. When both filters are set and the item has a schema,
-        /// the schema result replaces the name result rather than being combined with it.
+        /// it must match both.
         /// </summary>
         public virtual bool IsMatchingFilter(BasicSchemaContent item, string names, string namespaces) {
             bool result = true;
@@ -94,7 +94,7 @@ namespace Zalvalin.Dbms {
             if (TypeUtil.GetFields(item.GetType()).Contains("TABLE_SCHEMA")) {
                     string tbSchema = (string)TypeUtil.GetValue(item, "TABLE_SCHEMA");
                     if (!string.IsNullOrEmpty(tbSchema)) {
-                        result = IsMatching(tbSchema, namespaces);
+                        result = result && IsMatching(tbSchema, namespaces);
                     }
                 }
             }

@@ -168,9 +168,8 @@ namespace Zalvalin.Dbms
             Column dbmsItem = Wrapper.DbmsModel.GetColumn(Wrapper.Table.Name, item.Name);
             action += DropStatistics(dbmsItem);
             action += DropDefaultConstraint(dbmsItem);
-            // The drop is issued through FireAction, but its changes are not added to the returned
-            // count.
             RdbmsActionEventArgs e = Wrapper.FireAction(ActionMode.Delete, item, Wrapper.Table, ddl);
+            action += e.Changes;
             return action;
         }
 

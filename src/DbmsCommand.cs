@@ -15,8 +15,7 @@ namespace Zalvalin.Dbms {
         }
 
         public override int Execute(RdbmsController controller) {
-            // Unlike the other commands, this one does not call Validate first, so ValidateAction
-            // handlers cannot stop it.
+            if (!Validate(controller)) return 0;
             int c = controller.Upgrade(UpgradeMode.Upgrade);
             RdbmsActionEventArgs e = new RdbmsActionEventArgs();
             e.Action = ActionMode.Execute;

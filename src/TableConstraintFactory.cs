@@ -69,7 +69,7 @@ namespace Zalvalin.Dbms
                     , item.CheckConstraints.CHECK_CLAUSE);
                 sql += string.Format("ALTER TABLE {0} CHECK CONSTRAINT {1}",
                     Wrapper.Connection.GetSqlName(Wrapper.Table.Name),
-                    item.Name);
+                    Wrapper.Connection.GetSqlName(item.Name));
             }
             // Any other constraint type, such as UNIQUE, produces no SQL and throws.
             if (string.IsNullOrEmpty(sql))

@@ -27,8 +27,7 @@ namespace Zalvalin.Dbms
         /// <returns></returns>
         public int Upgrade(Table item)
         {
-            // The returned count adds up the changes reported by the create and drop actions that
-            // are added in; column, index, constraint and trigger upgrades are not added.
+            // The returned count adds up the changes reported by all create, drop and upgrade actions.
             int changes = 0;
             bool newTable = false;
 
@@ -129,13 +128,13 @@ namespace Zalvalin.Dbms
                     if (col == null)
                     {
                         // Drop regardless of mode, if there is something to drop, then its dangerous anyway.
-                        Factory.Column.Drop(currTable.Columns[i]);
+                        changes += Factory.Column.Drop(currTable.Columns[i]);
                     }
                 }
                 // now compare for differences
                 foreach (Column col in item.Columns)
                 {
-                    Factory.Column.Upgrade(col, currTable);
+                    changes += Factory.Column.Upgrade(col, currTable);
                 }
 
                 // Table column changes may affect the constraints. Drop only the primary key and recreate
@@ -143,7 +142,7 @@ namespace Zalvalin.Dbms
                 if (item.PrimaryKey != null)
                 {
                     if (Wrapper.Connection.Vendor != DatabaseVendor.Oracle)
-                        Factory.TableConstraint.Upgrade(item.PrimaryKey);
+                        changes += Factory.TableConstraint.Upgrade(item.PrimaryKey);
                 }
             }
 
@@ -151,17 +150,17 @@ namespace Zalvalin.Dbms
             // upgrade call creates only what is missing or changed.
             foreach (Index i in item.Indexes)
             {
-                Factory.Index.Upgrade(i);
+                changes += Factory.Index.Upgrade(i);
             }
 
             foreach (TableConstraint tblConstraint in item.Constraints)
             {
-                Factory.TableConstraint.Upgrade(tblConstraint);
+                changes += Factory.TableConstraint.Upgrade(tblConstraint);
             }
 
             foreach (Trigger trigger in item.Triggers)
             {
-                Factory.Trigger.Upgrade(trigger);
+                changes += Factory.Trigger.Upgrade(trigger);
             }
 
             return changes;

@@ -27,16 +27,16 @@ namespace Zalvalin.Dbms
 
             if (currTrigger != null && !CompareTo(item, currTrigger))
             {
-                Drop(currTrigger);
+                changes += Drop(currTrigger);
                 currTrigger = null;
             }
 
             if (currTrigger == null)
             {
-                // The stored text is run as is, so it must be a complete CREATE TRIGGER statement;
-                // these actions are not counted in the returned total.
+                // The stored text is run as is, so it must be a complete CREATE TRIGGER statement.
                 RdbmsActionEventArgs a = Wrapper.FireAction(ActionMode.Create, item, Wrapper.Table
                     , item.TRIGGER_TEXT);
+                changes += a.Changes;
             }
 
             return changes;

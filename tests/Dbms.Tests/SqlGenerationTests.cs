@@ -123,6 +123,10 @@ namespace Dbms.Tests
             UpgradeWrapper ce = Wrapper(DatabaseVendor.SqlCe);
             ce.Model = sql.Model;
             Assert.StartsWith("ALTER TABLE [T] ADD CONSTRAINT [FK_T_Customer_With_A_Rather_Lo] \r\n", ce.Factory.ForeignKey.GenCreateSql(fk));
+            TableConstraint check = new TableConstraint("CK T Price", "T");
+            check.CONSTRAINT_TYPE = "CHECK";
+            check.CheckConstraints = new CheckConstraints { CHECK_CLAUSE = "([Price]>=(0))" };
+            Assert.EndsWith(";\r\nALTER TABLE [T] CHECK CONSTRAINT [CK T Price]", sql.Factory.TableConstraint.GenCreateSql(check));
 
             scripts.Clear();
             TableConstraint pk = new TableConstraint("PK_Old", "T");
@@ -156,11 +160,11 @@ namespace Dbms.Tests
             Assert.True(f.IsIgnored(table, "tmp.*;log", null));
             Assert.False(f.IsIgnored(procedure, "tmp.*;log", "audit"));
             Assert.True(f.IsIgnored(new Table { Name = "B", TABLE_SCHEMA = "AUDIT" }, "x", "audit"));
-            Assert.False(f.IsIgnored(table, "", "audit"));
+            Assert.True(f.IsIgnored(table, "", "audit"));
 
             Assert.True(f.IsMatchingFilter(procedure, "", ""));
             Assert.False(f.IsMatchingFilter(procedure, "log", ""));
-            Assert.True(f.IsMatchingFilter(table, "other", "aud.*"));
+            Assert.False(f.IsMatchingFilter(table, "other", "aud.*"));
             Assert.False(f.IsMatchingFilter(table, "tmp_a", "dbo"));
         }
     }

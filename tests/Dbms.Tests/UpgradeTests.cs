@@ -76,9 +76,37 @@ namespace Dbms.Tests
             Assert.Equal(sent, executed.Count);
             Assert.Contains(StandInCommand.NotApplied, s => s.StartsWith("CREATE TABLE [dbo].[Product]"));
             Assert.Contains("ALTER TABLE [Customer] ALTER COLUMN [Rating] bigint NULL", StandInCommand.NotApplied);
-            // the routines' 2, the new table, the view dropped and created, the function dropped and
-            // created, the procedure created again
-            Assert.Equal(2 + 1 + 2 + 2 + 1, changes);
+            // the routines' 2 and every statement sent but the dependent procedure's drop: the
+            // statistics, the changed and the new column, the new table, the view dropped and created,
+            // the function dropped and created, the procedure created again
+            Assert.Equal(2 + 3 + 1 + 2 + 2 + 1, changes);
+        }
+
+        [Fact]
+        public void DroppedColumnAndChangedTriggerAreCounted()
+        {
+            string live = db.PathOf("live.xml");
+            using (RdbmsController controller = db.Controller("-schema", live)) controller.Export();
+            File.WriteAllText(live, File.ReadAllText(live).Replace("AFTER INSERT AS", "AFTER INSERT, UPDATE AS").Replace("Column Name=\"Created\"", "Column Name=\"CreatedOn\""));
+            using (RdbmsController controller = db.Controller("-schema", live))
+            {
+                Assert.Equal(5, controller.Upgrade(UpgradeMode.Upgrade));
+            }
+            Assert.Contains("ALTER TABLE [Customer] DROP COLUMN [Created]", StandInCommand.NotApplied);
+            Assert.Contains("DROP TRIGGER [TR_Orders_Insert]", StandInCommand.NotApplied);
+            Assert.Equal(5, StandInCommand.NotApplied.Count);
+        }
+
+        [Fact]
+        public void RefusedDatabaseUpgradeSendsNothing()
+        {
+            DatabaseUpgrade command = new DatabaseUpgrade();
+            command.ValidateAction += (sender, e) => e.Cancel = true;
+            using (RdbmsController controller = db.Controller("-schema", SampleDatabase.SchemaFile))
+            {
+                Assert.Equal(0, command.Execute(controller));
+            }
+            Assert.Empty(StandInCommand.NotApplied);
         }
 
         [Fact]
@@ -113,7 +141,7 @@ namespace Dbms.Tests
             Assert.Equal(3, errors.Count);
             Assert.StartsWith("Fehler beim", errors[0]);
             Assert.StartsWith("2/3 Versuche: ", errors[2]);
-            Assert.Equal(2 + 2 + 1, changes);
+            Assert.Equal(3 + 2 + 2 + 1, changes);
         }
 
         [Fact]
