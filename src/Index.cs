@@ -78,9 +78,10 @@ namespace Zalvalin.Dbms
         // becomes an empty string.
         string sql = string.Format(@"
                 SELECT COUNT(* )
-                  FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS 
-                 WHERE CONSTRAINT_NAME ='{0}'
-                   AND TABLE_NAME = '{1}'
+                  FROM sys.indexes i
+                 INNER JOIN sys.objects o ON o.object_id = i.object_id
+                 WHERE i.name ='{0}'
+                   AND o.name = '{1}'
                 ", (item.INDEX_NAME ?? "").Replace("'", "''"), (table.Name ?? "").Replace("'", "''"));
         
             using (SqlCursor sqlc = conn.CreateCursor(sql))

@@ -325,8 +325,13 @@ namespace Zalvalin.Dbms
             int changes = 0;
             using (UpgradeWrapper wrapper = CreateWrapper())
             {
-                // Always reloads the schema file and ignores any Model already set.
-                wrapper.Model = DatabaseModel.ImportRdbms(this.SchemaFile); // has not been read yet
+                // Always reloads the schema files and ignores any Model already set; the first
+                // file that holds the table is used.
+                foreach (string file in this.SchemaFile.Split(';'))
+                {
+                    wrapper.Model = DatabaseModel.ImportRdbms(file); // has not been read yet
+                    if (wrapper.Model.GetTable(tableName) != null) break;
+                }
                 wrapper.UpgradeMode = UpgradeMode.Upgrade;
                 wrapper.DbmsModel = DatabaseFactory.ReadRdbms(wrapper);
 

@@ -99,6 +99,18 @@ namespace Zalvalin.Dbms
                         count += curInsert.ExecuteNonQuery();
                     }
                 }
+                // Only one table of a session may have IDENTITY_INSERT on, so it is switched off again.
+                try
+                {
+                    using (SqlCursor cur_id_off = wrapper.Connection.CreateCursor("SET IDENTITY_INSERT [" + (TableName ?? "").Replace("]", "]]") + "] OFF"))
+                    {
+                        cur_id_off.ExecuteNonQuery();
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    Console.WriteLine(ex.ToString());
+                }
             }
             return count;
         }

@@ -109,6 +109,7 @@ namespace Dbms.Tests
             sql.Factory.Index.Drop(index);
             Wrapper(DatabaseVendor.SqlCe).Factory.Index.Drop(index);
             Assert.Equal(new[] { "DROP INDEX [IX] ON [T]", "DROP INDEX [IX]" }, scripts);
+            Assert.True(sql.Factory.Index.Exists(sql.Connection, new Table { Name = "Customer" }, new Index { Name = "IX_Customer_Name" }));
 
             ForeignKey fk = new ForeignKey();
             fk.Name = "FK_T_Customer_With_A_Rather_Long_Name";

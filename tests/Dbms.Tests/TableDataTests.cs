@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using SqlServerStandIn;
 using Xunit;
 using Zalvalin.Basics;
 using Zalvalin.Dbms;
@@ -52,6 +53,7 @@ namespace Dbms.Tests
             int rc = Program.Main(new string[] { "ImportTable", "-table", "Customer", "-cn", db.ConnectionString, "-o", file });
 
             Assert.Equal(0, rc);
+            Assert.Equal(new[] { "SET IDENTITY_INSERT [Customer] ON", "SET IDENTITY_INSERT [Customer] OFF" }, StandInCommand.NotApplied);
             Assert.Equal(2, Execute("SELECT COUNT(*) FROM Customer"));
             Assert.Equal(3, Execute("SELECT Rating FROM Customer WHERE Id = 2"));
             using (RdbmsController controller = db.Controller()) Assert.Equal(0, controller.ImportTable("Customer", file));

@@ -163,7 +163,9 @@ namespace Dbms.Tests
         [Fact]
         public void UpgradeTableCreatesOnlyThatTable()
         {
-            int rc = Program.Main(new string[] { "UpgradeTable", "-table", "Product", "-cn", db.ConnectionString, "-schema", SampleDatabase.SchemaFile });
+            string live = db.PathOf("live.xml");
+            using (RdbmsController controller = db.Controller("-schema", live)) controller.Export();
+            int rc = Program.Main(new string[] { "UpgradeTable", "-table", "Product", "-cn", db.ConnectionString, "-schema", live + ";" + SampleDatabase.SchemaFile });
 
             Assert.Equal(0, rc);
             Assert.Single(StandInCommand.NotApplied);
