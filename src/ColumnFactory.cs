@@ -258,12 +258,12 @@ namespace Zalvalin.Dbms
             } else if (Wrapper.Connection.Vendor != DatabaseVendor.MSSQL) {
                 return 0;
             } else {
-                string ddl2 = String.Format("ALTER TABLE {0} ADD CONSTRAINT {1} DEFAULT {2} FOR {3}",
+                string ddl = String.Format("ALTER TABLE {0} ADD CONSTRAINT {1} DEFAULT {2} FOR {3}",
                             new Object[] { Wrapper.Connection.GetSqlName(Wrapper.Table.Name), 
                                 Wrapper.Connection.GetSqlName (item.DEFAULT_CONSTRAINT_NAME), 
                                 item.COLUMN_DEFAULT, 
                                 Wrapper.Connection.GetSqlName(item.Name) });
-                RdbmsActionEventArgs e = Wrapper.FireAction(ActionMode.Create, item, Wrapper.Table, ddl2);
+                RdbmsActionEventArgs e = Wrapper.FireAction(ActionMode.Create, item, Wrapper.Table, ddl);
                 action += e.Changes;
                 return action;
             }

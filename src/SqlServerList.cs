@@ -20,27 +20,27 @@ namespace Zalvalin.Dbms
 
             for (int i = 0; i < dataSourceTable.Rows.Count; i++)
             {
-                string name1 = dataSourceTable.Rows[i]["ServerName"] as string;
-                string name2 = dataSourceTable.Rows[i]["InstanceName"] as string;
+                string serverName = dataSourceTable.Rows[i]["ServerName"] as string;
+                string instanceName = dataSourceTable.Rows[i]["InstanceName"] as string;
 
                 // Instanzname anhängen
-                if (!string.IsNullOrEmpty(name2))
+                if (!string.IsNullOrEmpty(instanceName))
                 {
                     // Named instances become "Server\Instance"; a default instance keeps the bare
                     // server name, so both can appear as separate entries.
-                    name1 = name1 + @"\" + name2;
+                    serverName = serverName + @"\" + instanceName;
                 }
 
                 SqlServer srv = null;
                 // The same instance can be reported more than once; the key check keeps one entry
                 // per name, because the sorted list throws on duplicate keys.
-                if (list.ContainsKey(name1))
-                    srv = list[name1];
+                if (list.ContainsKey(serverName))
+                    srv = list[serverName];
                 else
                 {
                     srv = new SqlServer();
-                    srv.Name = name1;
-                    list.Add(name1, srv);
+                    srv.Name = serverName;
+                    list.Add(serverName, srv);
                 }
 
             }

@@ -68,9 +68,9 @@ namespace Zalvalin.Dbms
                 // as a table without an identity column, is only printed and the import goes on.
                 try
                 {
-                    using (SqlCursor cur_id_off = wrapper.Connection.CreateCursor("SET IDENTITY_INSERT [" + (TableName ?? "").Replace("]", "]]") + "] ON"))
+                    using (SqlCursor cur_id_on = wrapper.Connection.CreateCursor("SET IDENTITY_INSERT [" + (TableName ?? "").Replace("]", "]]") + "] ON"))
                     {
-                        cur_id_off.ExecuteNonQuery();
+                        cur_id_on.ExecuteNonQuery();
                     }
                 }
                 catch (SqlException ex)

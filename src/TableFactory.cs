@@ -275,7 +275,7 @@ namespace Zalvalin.Dbms
             new SortedList<string, SqlDbType>(StringComparer.CurrentCultureIgnoreCase);
 
 
-        public int CreateSqlParameters(Table theTable, SqlCursor cmd2)
+        public int CreateSqlParameters(Table theTable, SqlCursor cmd)
         {
             if (typeTable.Count == 0)
             {
@@ -322,7 +322,7 @@ namespace Zalvalin.Dbms
                 {
                     throw new Exception("Unknown data type: [" + theTable.Columns[i].DATA_TYPE + "]");
                 }
-                cmd2.Add("@" + colName);
+                cmd.Add("@" + colName);
             }
             return theTable.Columns.Count;
         }
