@@ -158,8 +158,7 @@ namespace Zalvalin.Dbms
         }
         public ColumnType GetColumnType()
         {
-            ColumnType columnType = ColumnType.String;
-            return columnType;
+            return ColumnType.String;
         }
         public void ResetColumnType() { _columnType = ColumnType.Unspecified; }
 
@@ -178,8 +177,7 @@ namespace Zalvalin.Dbms
         }
         public ColumnType GetColumnTypeExteded()
         {
-            ColumnType columnType = ColumnType.String;
-            return columnType;
+            return ColumnType.String;
         }
 
         public override string ToString()

@@ -116,21 +116,20 @@ namespace Zalvalin.Dbms
         {
             bool rc = base.CompareTo(left, right);
             if (!rc) return rc;
-            ForeignKey other =  (ForeignKey)right;
-            if (other.Columns.Count != left.Columns.Count)
+            if (right.Columns.Count != left.Columns.Count)
                 return false;
             for( int n = 0; n < left.Columns.Count; n++ )
             {
-                if( ! Zeichen.Eq( left.Columns[n].Name, other.Columns[n].Name ) )
+                if( ! Zeichen.Eq( left.Columns[n].Name, right.Columns[n].Name ) )
                     return false;
             }
 
             if (rc)
-                rc = Zeichen.Eq(left.ForeignTable, other.ForeignTable);
+                rc = Zeichen.Eq(left.ForeignTable, right.ForeignTable);
             if (rc)
-                rc = Zeichen.Eq(left.UPDATE_RULE, other.UPDATE_RULE);
+                rc = Zeichen.Eq(left.UPDATE_RULE, right.UPDATE_RULE);
             if (rc)
-                rc = Zeichen.Eq(left.DELETE_RULE, other.DELETE_RULE);
+                rc = Zeichen.Eq(left.DELETE_RULE, right.DELETE_RULE);
 
 
             return rc;

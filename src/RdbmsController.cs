@@ -213,8 +213,7 @@ namespace Zalvalin.Dbms
         /// </summary>
         private bool IsSqlAction(ActionMode action)
         {
-            bool isSql = (action == ActionMode.Create || action == ActionMode.Delete || action == ActionMode.Execute || action == ActionMode.Modify);
-            return isSql;
+            return action == ActionMode.Create || action == ActionMode.Delete || action == ActionMode.Execute || action == ActionMode.Modify;
         }
 
         #endregion

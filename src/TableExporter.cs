@@ -120,8 +120,7 @@ namespace Zalvalin.Dbms
             using (SqlCursor cur = wrapper.Connection.CreateCursor("SELECT * FROM " + TableName))
             using (SqlRowReader rdr = new SqlRowReader(cur))
             {
-                var result = rdr.GetDataSet(TableName).Tables[0];
-                return result;
+                return rdr.GetDataSet(TableName).Tables[0];
             }
         }
 
